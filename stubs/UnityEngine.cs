@@ -203,8 +203,6 @@ namespace UnityEngine
 
     public enum QueryTriggerInteraction
     {
-        UseGlobal,
-        Ignore,
         Collide
     }
 
@@ -391,13 +389,11 @@ namespace UnityEngine
 
     public enum FontStyle
     {
-        Normal,
         Bold
     }
 
     public enum TextAnchor
     {
-        UpperLeft,
         MiddleCenter
     }
 
