@@ -260,11 +260,11 @@ namespace NorlaTra
 
             // The -1 default marks a missing key. A stored value of 0 or less also falls back to
             // the estimate, so the estimate is what must reach 0 for the entry to be removed.
-            float zDOCan = zdo.GetFloat(ZDOVars.s_health, -1f);
-            if (zDOCan > 0f)
+            float zdoCan = zdo.GetFloat(ZDOVars.s_health, -1f);
+            if (zdoCan > 0f)
             {
-                k.sonBilinenCan = zDOCan;
-                return zDOCan;
+                k.sonBilinenCan = zdoCan;
+                return zdoCan;
             }
             return k.sonBilinenCan;
         }
