@@ -164,8 +164,8 @@ namespace NorlaTra
             if (collider != null)
             {
                 Vector3 boundsCenter = collider.bounds.center;
-                float styleY = Mathf.Max(boundsCenter.y + 0.35f, collider.bounds.max.y + 0.25f);
-                return new Vector3(boundsCenter.x, styleY, boundsCenter.z);
+                float merkezY = Mathf.Max(boundsCenter.y + 0.35f, collider.bounds.max.y + 0.25f);
+                return new Vector3(boundsCenter.x, merkezY, boundsCenter.z);
             }
             return comp.transform.position + Vector3.up * 0.9f;
         }
