@@ -85,8 +85,7 @@ namespace NorlaTra
             // boss bars are never hidden.
             FieldInfo fieldInfo = AccessTools.Field(typeof(EnemyHud), "m_huds");
             if (fieldInfo == null) return;
-            object obj = fieldInfo.GetValue(__instance);
-            if (!(obj is System.Collections.IDictionary hudsDict)) return;
+            if (!(fieldInfo.GetValue(__instance) is System.Collections.IDictionary hudsDict)) return;
             foreach (System.Collections.DictionaryEntry entry in hudsDict)
             {
                 Character chara = entry.Key as Character;
