@@ -441,7 +441,7 @@ namespace NorlaTra
                     string isim = y.GetHoverName();
                     Vector3 barTepesi = y.GetTopPoint() + Vector3.up * 0.42f;
                     // Level 1 shows no stars, and level 3 shows two.
-                    BarCiz(cam, barTepesi, m, mx, isim, y.IsBoss(), Mathf.Max(0, (y.GetLevel() - 1)));
+                    BarCiz(cam, barTepesi, m, mx, isim, y.IsBoss(), Mathf.Max(0, y.GetLevel() - 1));
                 }
             }
 
