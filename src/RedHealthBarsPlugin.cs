@@ -345,8 +345,8 @@ namespace NorlaTra
                         idx = (int)am.Invoke(mr5, new object[] { col });
                     }
                 }
-                Vector3 noktaOrtasi = hitPoint != Vector3.zero ? hitPoint + Vector3.up * 0.45f : SabitMerkezBul(mr5, col);
-                KaynakKaydet(mr5, mr5.GetComponent<ZNetView>(), TurkceIsim(mr5.name), noktaOrtasi, mr5.m_health, 0f, 0.35f, idx);
+                Vector3 merkez = hitPoint != Vector3.zero ? hitPoint + Vector3.up * 0.45f : SabitMerkezBul(mr5, col);
+                KaynakKaydet(mr5, mr5.GetComponent<ZNetView>(), TurkceIsim(mr5.name), merkez, mr5.m_health, 0f, 0.35f, idx);
                 return true;
             }
 
